@@ -1,0 +1,311 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Data.OleDb;
+using System.Data;
+using System.Xml;
+using System.IO;
+
+namespace APP_JOB_DESC
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            List<String> validTypes = new List<string>();
+            List<String> inCmds = new List<string>();
+
+            validTypes.Add("--in");
+            validTypes.Add("--out");
+            validTypes.Add("--help");
+
+            foreach (string a in args)
+            {
+                inCmds.Add(a);
+            }
+
+            // na start przeparsuj arg
+            PArgumentsSingleton.Instance.load(validTypes, inCmds);
+
+            try
+            {
+                if (PArgumentsSingleton.Instance.isArg("--help"))
+                {
+                    Console.WriteLine("APP_JOB_DESC.exe --in in.xlsx --out out.xml");
+                    Console.WriteLine("");
+                    Console.WriteLine(" --in path to in file");
+                    Console.WriteLine(" --out path to out file");
+                    Console.WriteLine(" --help");
+                }
+                else
+                {
+                    // Both are empty when their flag is missing. An empty --in makes GetFullPath
+                    // throw, and the catch below prints its message.
+                    string _in = PArgumentsSingleton.Instance.arg("--in");
+                    string _out = PArgumentsSingleton.Instance.arg("--out");
+
+                    if (!PArgumentsSingleton.Instance.isArg("--out"))
+                    {
+                        _out = new String(_in.ToCharArray()).Replace(".doc",".pdf");
+                    }
+
+                    object _inPath = Path.GetFullPath(_in);
+                    object _outPath = Path.GetFullPath(_out);
+                    
+                    convert(ref _inPath, ref _outPath);
+                    Console.WriteLine("Converted");
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("{0}", ex.Message.ToString());
+            }
+        }
+
+        private static void convert(ref object filepath, ref object saveto)
+        {
+            // With no HDR setting, the provider takes the first sheet row as column names. The
+            // osoba, zlecone and wykonane lookups below rely on this.
+            OleDbConnection con = new OleDbConnection("Provider=Microsoft.ACE.OLEDB.12.0;Data Source='" + filepath + "';Extended Properties=Excel 12.0;");
+
+            con.Open();
+
+            DataSet ds;
+            OleDbDataAdapter adapter;
+
+            // Each entry of the Tables schema becomes one query below, so every listed sheet name
+            // is read.
+            DataTable dt = con.GetSchema("Tables");
+
+            // te slujza do pobrania opisu
+            List<string> sheetnames = new List<string>();
+
+            for (int i = 0; i < dt.Rows.Count; i++)
+            {
+                sheetnames.Add(dt.Rows[i]["TABLE_NAME"].ToString());
+            }
+            
+            // zresetuj con-a
+            con.ResetState();
+
+            Dictionary<string, Dictionary<string, personDesc>> oDesc = new Dictionary<string, Dictionary<string, personDesc>>();
+
+            Dictionary<string, personDesc> oPersonDesc;
+
+            foreach (string name in sheetnames)
+            {
+                adapter = new OleDbDataAdapter("select * from [" + name + "]", con);
+                adapter.TableMappings.Add("Table", "TestTable");
+                ds = new DataSet();
+                adapter.Fill(ds);
+
+                // dodaj nowa date do oDesc
+                oPersonDesc = new Dictionary<string, personDesc>();
+                oDesc.Add(name, oPersonDesc);
+
+                // Any exception while reading rows ends this sheet only. Entries added before it
+                // stay, and the next sheet is still read.
+                try
+                {
+                    string clipName = "";
+
+                    foreach (DataRow dr in ds.Tables[0].Rows)
+                    {
+                        // jesli kolumna istneje to wczytaj
+                        string osoba = "";
+                        string zlecone = "";
+                        string wykonane = "";
+
+                        // A missing column throws here and leaves the value empty instead of
+                        // stopping the row.
+                        try
+                        {
+                            osoba = dr["osoba"].ToString();
+                        }
+                        catch
+                        { }
+
+                        try
+                        {
+                            zlecone = dr["zlecone"].ToString();
+                        }
+                        catch
+                        { }
+                        
+
+                        try
+                        {
+                            wykonane = dr["wykonane"].ToString();
+                        }
+                        catch
+                        { }
+                        
+
+                        // A named row opens a person, or adds to it when the same name is on the
+                        // previous row, so only consecutive rows merge. The same name after
+                        // another person makes Add throw, which ends this sheet. Unnamed rows
+                        // extend the last person; before any named row clipName is empty, so that
+                        // lookup throws and ends the sheet.
+                        if (osoba.Length > 0)
+                        {
+                            if (clipName != osoba)
+                            {
+                                // dodaj obiekt
+                                personDesc tmp = new personDesc();
+                                tmp.addTmp1(zlecone);
+                                tmp.addTmp2(wykonane);
+
+                                oPersonDesc.Add(osoba, tmp);
+                            }
+                            else
+                            {
+                                // wpisz do istniejacego obiektu
+                                oPersonDesc[osoba].addTmp1(zlecone);
+                                oPersonDesc[osoba].addTmp2(wykonane);
+                            }
+
+                            // Remembers the person that following unnamed rows belong to.
+                            clipName = osoba;
+                        }
+                        else
+                        {
+                            // to czesc wykonane i zostanie do poprzedniego rekordu
+                            oPersonDesc[clipName].addTmp1(zlecone);
+                            oPersonDesc[clipName].addTmp2(wykonane);
+                        }
+                    }
+                }
+                catch (Exception)
+                { }
+                
+            }
+            
+            con.Close();
+
+            XmlWriterSettings xmlSetings = new XmlWriterSettings();
+            xmlSetings.Indent = true;
+            xmlSetings.IndentChars = "\t";
+
+            // Creates or overwrites the output file; disposal flushes and closes it.
+            using (XmlWriter xWrite = XmlWriter.Create((string)saveto, xmlSetings))
+            {
+                xWrite.WriteStartDocument();
+
+                xWrite.WriteStartElement("app_job_desc");
+                xWrite.WriteAttributeString("xsi", "noNamespaceSchemaLocation", null, "app_job.xsd");
+                xWrite.WriteAttributeString("xmlns", "xsi", null, "http://www.w3.org/2001/XMLSchema-instance");
+                xWrite.WriteAttributeString("xsi", "type", null, "APP_JOB_DESC_1"); //type of desc                    
+
+                foreach (KeyValuePair<string, Dictionary<string, personDesc>> kvp in oDesc)
+                {
+                    string sDate = kvp.Key;
+
+                    // Sheet names under 7 characters are skipped. Characters 0-2 become month and
+                    // 3-6 year: "ABCDEFG" gives month "ABC", year "DEFG".
+                    if (sDate.Length >= 7)
+                    {
+                        string month = sDate.Substring(0, 3);
+                        string year = sDate.Substring(3, 4);
+
+                        xWrite.WriteStartElement("desc_date");
+                        xWrite.WriteAttributeString("month", month);
+                        xWrite.WriteAttributeString("year", year);
+
+                        foreach (KeyValuePair<string, personDesc> kvp2 in kvp.Value)
+                        {
+                            string personName = kvp2.Key;
+                            personDesc personDesc = kvp2.Value;
+
+                            xWrite.WriteStartElement("desc_person");
+                            xWrite.WriteAttributeString("name", personName);
+
+                            // wypluj wszystkie pod spodem
+
+                            for (int i = 0; i < personDesc.tmp1.Count; i++)
+                            {
+                                // Empty strings from rows without this value are stored but not
+                                // written.
+                                if (personDesc.tmp1[i].Length > 0)
+                                {
+                                    xWrite.WriteStartElement("desc_person_def");
+                                    xWrite.WriteAttributeString("type", "toDo");
+                                    xWrite.WriteAttributeString("value", removeSpaces(personDesc.tmp1[i]));
+                                    xWrite.WriteEndElement();
+                                }
+                            }
+
+                            for (int i = 0; i < personDesc.tmp2.Count; i++)
+                            {
+                                if (personDesc.tmp2[i].Length > 0)
+                                {
+                                    xWrite.WriteStartElement("desc_person_def");
+                                    xWrite.WriteAttributeString("type", "did");
+                                    xWrite.WriteAttributeString("value", removeSpaces(personDesc.tmp2[i]));
+                                    xWrite.WriteEndElement();
+                                }
+                            }
+                            xWrite.WriteEndElement();
+                        }
+                        xWrite.WriteEndElement();
+                    }
+                }
+
+                xWrite.WriteEndElement();
+
+                xWrite.WriteEndDocument();
+            }
+        }
+
+        private static string removeSpaces(string x)
+        {
+            // Replaces each no-break space followed by a space with one space and repeats until
+            // none is left. NBSP NBSP space becomes NBSP space, then a single space. A lone
+            // no-break space is kept.
+            if (x.IndexOf("\u00A0 ") >= 0)
+            {
+                string _out = x.Replace("\u00A0 ", " ");
+                return removeSpaces(_out);
+            }
+            else
+            {
+                return x;
+            }
+        }
+    }
+
+    public class personDesc
+    {
+        private List<string> _tmp1;
+        private List<string> _tmp2;
+
+        public personDesc()
+        {
+            _tmp1 = new List<string>();
+            _tmp2 = new List<string>();
+        }
+
+        public void addTmp1(string x)
+        {
+            _tmp1.Add(x);
+        }
+
+        public void addTmp2(string x)
+        {
+            _tmp2.Add(x);
+        }
+        public List<string> tmp1
+        {
+            get
+            {
+                return _tmp1;
+            }
+        }
+        public List<string> tmp2
+        {
+            get
+            {
+                return _tmp2;
+            }
+        }
+    }
+}
