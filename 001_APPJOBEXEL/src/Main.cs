@@ -254,16 +254,16 @@ namespace APP_JOB_EXEL
                         string nr = versarr[0] + "_" + versarr[1];
                         string rr = versarr[3] + "_" + versarr[2];
 
-                        string dirname = ofp + "\\" + rr;
+                        string dirname = Path.Combine(ofp, rr);
 
                         bool isExists = System.IO.Directory.Exists(dirname);
                         if (!isExists)
                             System.IO.Directory.CreateDirectory(dirname);
 
                         // Each sheet is written to
-                        // <out>\<versarr[3]>_<versarr[2]>\<versarr[0]>_<versarr[1]>.def, so a
+                        // <out>/<versarr[3]>_<versarr[2]>/<versarr[0]>_<versarr[1]>.def, so a
                         // repeated name in the same folder overwrites the earlier file.
-                        StreamWriter sw = new StreamWriter(ofp + "\\" + rr + "\\" + nr + ".def");
+                        StreamWriter sw = new StreamWriter(Path.Combine(ofp, rr, nr + ".def"));
                         string toWrite = "";
 
                         toWrite += beginln + Environment.NewLine;
