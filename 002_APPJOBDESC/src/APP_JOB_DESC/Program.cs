@@ -46,7 +46,7 @@ namespace APP_JOB_DESC
 
                     if (!PArgumentsSingleton.Instance.isArg("--out"))
                     {
-                        _out = new String(_in.ToCharArray()).Replace(".doc",".pdf");
+                        _out = new String(_in.ToCharArray()).Replace(".xlsx",".xml");
                     }
 
                     object _inPath = Path.GetFullPath(_in);
