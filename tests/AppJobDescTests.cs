@@ -31,10 +31,12 @@ namespace APP_JOB_TESTS
             "\t</desc_date>",
             "</app_job_desc>");
 
+        static readonly string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "desc.xlsx");
+
         string workbook()
         {
             string path = Path.Combine(dir, "in.xlsx");
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "desc.xlsx"), path);
+            File.Copy(source, path);
             return path;
         }
 
@@ -60,7 +62,7 @@ namespace APP_JOB_TESTS
 
             Assert.Equal("Converted", run(exe, "--in in.xlsx").Trim());
             Assert.Equal(expected, File.ReadAllText(Path.Combine(dir, "in.xml")));
-            Assert.Equal(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "desc.xlsx")), File.ReadAllBytes(path));
+            Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(path));
         }
 
         [Fact]
