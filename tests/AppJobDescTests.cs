@@ -8,14 +8,16 @@ namespace APP_JOB_TESTS
     {
         const string exe = "APP_JOB_DESC.exe";
 
-        // data/desc.xlsx: sheets sty2024, lut2024 and opis, the last one skipped for its short name.
+        // data/desc.xlsx: sheets sty2024, lut2024 and opis, the last one skipped for its short name;
+        // Kowalski Jan comes again in sty2024 after Nowak Anna.
         static readonly string expected = string.Join(Environment.NewLine,
             "<?xml version=\"1.0\" encoding=\"utf-8\"?>",
-            "<app_job_desc noNamespaceSchemaLocation=\"app_job.xsd\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:type=\"APP_JOB_DESC_1\">",
+            "<app_job_desc xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:noNamespaceSchemaLocation=\"app_job.xsd\" xsi:type=\"APP_JOB_DESC_1\">",
             "\t<desc_date month=\"sty\" year=\"2024\">",
             "\t\t<desc_person name=\"Kowalski Jan\">",
             "\t\t\t<desc_person_def type=\"toDo\" value=\"raport\" />",
             "\t\t\t<desc_person_def type=\"toDo\" value=\"faktury\" />",
+            "\t\t\t<desc_person_def type=\"toDo\" value=\"telefon\" />",
             "\t\t\t<desc_person_def type=\"did\" value=\"raport gotowy\" />",
             "\t\t\t<desc_person_def type=\"did\" value=\"faktury wyslane\" />",
             "\t\t</desc_person>",
@@ -33,9 +35,9 @@ namespace APP_JOB_TESTS
 
         static readonly string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "desc.xlsx");
 
-        string workbook()
+        string workbook(string name)
         {
-            string path = Path.Combine(dir, "in.xlsx");
+            string path = Path.Combine(dir, name);
             File.Copy(source, path);
             return path;
         }
@@ -49,7 +51,7 @@ namespace APP_JOB_TESTS
         [Fact]
         public void ConvertWritesTheWorkbookAsXml()
         {
-            workbook();
+            workbook("in.xlsx");
 
             Assert.Equal("Converted", run(exe, "--in in.xlsx --out out.xml").Trim());
             Assert.Equal(expected, File.ReadAllText(Path.Combine(dir, "out.xml")));
@@ -58,9 +60,9 @@ namespace APP_JOB_TESTS
         [Fact]
         public void NoOutWritesXmlBesideTheWorkbook()
         {
-            string path = workbook();
+            string path = workbook("in.XLSX");
 
-            Assert.Equal("Converted", run(exe, "--in in.xlsx").Trim());
+            Assert.Equal("Converted", run(exe, "--in in.XLSX").Trim());
             Assert.Equal(expected, File.ReadAllText(Path.Combine(dir, "in.xml")));
             Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(path));
         }

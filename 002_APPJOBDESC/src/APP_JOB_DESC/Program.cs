@@ -46,7 +46,7 @@ namespace APP_JOB_DESC
 
                     if (!PArgumentsSingleton.Instance.isArg("--out"))
                     {
-                        _out = new String(_in.ToCharArray()).Replace(".xlsx",".xml");
+                        _out = Path.ChangeExtension(_in, ".xml");
                     }
 
                     object _inPath = Path.GetFullPath(_in);
@@ -141,14 +141,12 @@ namespace APP_JOB_DESC
                         { }
                         
 
-                        // A named row opens a person, or adds to it when the same name is on the
-                        // previous row, so only consecutive rows merge. The same name after
-                        // another person makes Add throw, which ends this sheet. Unnamed rows
-                        // extend the last person; before any named row clipName is empty, so that
-                        // lookup throws and ends the sheet.
+                        // A named row opens a person, or adds to it when the name was already
+                        // seen in this sheet, so all rows of one person merge. Unnamed rows
+                        // extend the last person; unnamed rows before any named row are skipped.
                         if (osoba.Length > 0)
                         {
-                            if (clipName != osoba)
+                            if (!oPersonDesc.ContainsKey(osoba))
                             {
                                 // dodaj obiekt
                                 personDesc tmp = new personDesc();
@@ -167,7 +165,7 @@ namespace APP_JOB_DESC
                             // Remembers the person that following unnamed rows belong to.
                             clipName = osoba;
                         }
-                        else
+                        else if (clipName.Length > 0)
                         {
                             // to czesc wykonane i zostanie do poprzedniego rekordu
                             oPersonDesc[clipName].addTmp1(zlecone);
@@ -192,8 +190,8 @@ namespace APP_JOB_DESC
                 xWrite.WriteStartDocument();
 
                 xWrite.WriteStartElement("app_job_desc");
-                xWrite.WriteAttributeString("xsi", "noNamespaceSchemaLocation", null, "app_job.xsd");
                 xWrite.WriteAttributeString("xmlns", "xsi", null, "http://www.w3.org/2001/XMLSchema-instance");
+                xWrite.WriteAttributeString("xsi", "noNamespaceSchemaLocation", null, "app_job.xsd");
                 xWrite.WriteAttributeString("xsi", "type", null, "APP_JOB_DESC_1"); //type of desc                    
 
                 foreach (KeyValuePair<string, Dictionary<string, personDesc>> kvp in oDesc)
