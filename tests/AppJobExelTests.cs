@@ -51,12 +51,12 @@ namespace APP_JOB_TESTS
         }
 
         [Fact]
-        public void MissingInPrintsTheErrorAndWritesNoSheet()
+        public void MissingInPrintsTheErrorInsteadOfConverted()
         {
             string output = run(exe, "--out o");
 
             Assert.Contains("System.ArgumentException", output);
-            Assert.EndsWith("Converted", output.Trim());
+            Assert.DoesNotContain("Converted", output);
             Assert.False(Directory.Exists(Path.Combine(dir, "o")));
         }
     }

@@ -413,8 +413,8 @@ namespace APP_JOB_EXEL
 
             try
             {
-                // Failing to read the file is only printed; Main then sees no pages and still
-                // prints "Converted".
+                // Failing to read the file is passed on to Main, which prints it instead of
+                // "Converted".
                 string[] alines = System.IO.File.ReadAllLines(fileName);
 
                 try
@@ -450,9 +450,9 @@ namespace APP_JOB_EXEL
                     Console.Write(e.ToString());
                 }
             }
-            catch(Exception e)
+            catch(Exception)
             {
-                Console.Write(e.ToString());
+                throw;
             }
 
             return rv;
