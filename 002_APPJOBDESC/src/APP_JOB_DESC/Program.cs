@@ -150,16 +150,16 @@ namespace APP_JOB_DESC
                             {
                                 // dodaj obiekt
                                 personDesc tmp = new personDesc();
-                                tmp.addTmp1(zlecone);
-                                tmp.addTmp2(wykonane);
+                                tmp.addZlecone(zlecone);
+                                tmp.addWykonane(wykonane);
 
                                 oPersonDesc.Add(osoba, tmp);
                             }
                             else
                             {
                                 // wpisz do istniejacego obiektu
-                                oPersonDesc[osoba].addTmp1(zlecone);
-                                oPersonDesc[osoba].addTmp2(wykonane);
+                                oPersonDesc[osoba].addZlecone(zlecone);
+                                oPersonDesc[osoba].addWykonane(wykonane);
                             }
 
                             // Remembers the person that following unnamed rows belong to.
@@ -168,8 +168,8 @@ namespace APP_JOB_DESC
                         else if (clipName.Length > 0)
                         {
                             // to czesc wykonane i zostanie do poprzedniego rekordu
-                            oPersonDesc[clipName].addTmp1(zlecone);
-                            oPersonDesc[clipName].addTmp2(wykonane);
+                            oPersonDesc[clipName].addZlecone(zlecone);
+                            oPersonDesc[clipName].addWykonane(wykonane);
                         }
                     }
                 }
@@ -219,26 +219,26 @@ namespace APP_JOB_DESC
 
                             // wypluj wszystkie pod spodem
 
-                            for (int i = 0; i < personDesc.tmp1.Count; i++)
+                            for (int i = 0; i < personDesc.zlecone.Count; i++)
                             {
                                 // Empty strings from rows without this value are stored but not
                                 // written.
-                                if (personDesc.tmp1[i].Length > 0)
+                                if (personDesc.zlecone[i].Length > 0)
                                 {
                                     xWrite.WriteStartElement("desc_person_def");
                                     xWrite.WriteAttributeString("type", "toDo");
-                                    xWrite.WriteAttributeString("value", removeSpaces(personDesc.tmp1[i]));
+                                    xWrite.WriteAttributeString("value", removeSpaces(personDesc.zlecone[i]));
                                     xWrite.WriteEndElement();
                                 }
                             }
 
-                            for (int i = 0; i < personDesc.tmp2.Count; i++)
+                            for (int i = 0; i < personDesc.wykonane.Count; i++)
                             {
-                                if (personDesc.tmp2[i].Length > 0)
+                                if (personDesc.wykonane[i].Length > 0)
                                 {
                                     xWrite.WriteStartElement("desc_person_def");
                                     xWrite.WriteAttributeString("type", "did");
-                                    xWrite.WriteAttributeString("value", removeSpaces(personDesc.tmp2[i]));
+                                    xWrite.WriteAttributeString("value", removeSpaces(personDesc.wykonane[i]));
                                     xWrite.WriteEndElement();
                                 }
                             }
@@ -273,36 +273,36 @@ namespace APP_JOB_DESC
 
     public class personDesc
     {
-        private List<string> _tmp1;
-        private List<string> _tmp2;
+        private List<string> _zlecone;
+        private List<string> _wykonane;
 
         public personDesc()
         {
-            _tmp1 = new List<string>();
-            _tmp2 = new List<string>();
+            _zlecone = new List<string>();
+            _wykonane = new List<string>();
         }
 
-        public void addTmp1(string x)
+        public void addZlecone(string x)
         {
-            _tmp1.Add(x);
+            _zlecone.Add(x);
         }
 
-        public void addTmp2(string x)
+        public void addWykonane(string x)
         {
-            _tmp2.Add(x);
+            _wykonane.Add(x);
         }
-        public List<string> tmp1
+        public List<string> zlecone
         {
             get
             {
-                return _tmp1;
+                return _zlecone;
             }
         }
-        public List<string> tmp2
+        public List<string> wykonane
         {
             get
             {
-                return _tmp2;
+                return _wykonane;
             }
         }
     }
