@@ -49,20 +49,17 @@ namespace APP_JOB_DESC
                         _out = Path.ChangeExtension(_in, ".xml");
                     }
 
-                    object _inPath = Path.GetFullPath(_in);
-                    object _outPath = Path.GetFullPath(_out);
-                    
-                    convert(ref _inPath, ref _outPath);
+                    convert(Path.GetFullPath(_in), Path.GetFullPath(_out));
                     Console.WriteLine("Converted");
                 }
             }
             catch (Exception ex)
             {
-                Console.WriteLine("{0}", ex.Message.ToString());
+                Console.WriteLine("{0}", ex.Message);
             }
         }
 
-        private static void convert(ref object filepath, ref object saveto)
+        private static void convert(string filepath, string saveto)
         {
             // With no HDR setting, the provider takes the first sheet row as column names. The
             // osoba, zlecone and wykonane lookups below rely on this.
@@ -185,7 +182,7 @@ namespace APP_JOB_DESC
             xmlSetings.IndentChars = "\t";
 
             // Creates or overwrites the output file; disposal flushes and closes it.
-            using (XmlWriter xWrite = XmlWriter.Create((string)saveto, xmlSetings))
+            using (XmlWriter xWrite = XmlWriter.Create(saveto, xmlSetings))
             {
                 xWrite.WriteStartDocument();
 
