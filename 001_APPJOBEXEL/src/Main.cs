@@ -163,10 +163,8 @@ namespace APP_JOB_EXEL
                         // never copied.
                         bool excludeln = false;
 
-                        foreach (string infileDataSinglLn in infileDataLines)
+                        foreach (string ln in infileDataLines)
                         {
-                            string ln = infileDataSinglLn;
-
                             if (ln.IndexOf("Przykladowa 5 m.") >= 0)
                             {
                                 int ip = 0;
@@ -256,8 +254,7 @@ namespace APP_JOB_EXEL
 
                         string dirname = Path.Combine(ofp, rr);
 
-                        bool isExists = System.IO.Directory.Exists(dirname);
-                        if (!isExists)
+                        if (!System.IO.Directory.Exists(dirname))
                             System.IO.Directory.CreateDirectory(dirname);
 
                         // Each sheet is written to
