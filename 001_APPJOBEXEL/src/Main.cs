@@ -161,7 +161,7 @@ namespace APP_JOB_EXEL
                         // Lines are added to the table only between a line with "wolne" and the
                         // next "RAZEM" line; the test order means a line holding a marker word is
                         // never copied.
-                        bool excludeln = false;
+                        bool includeln = false;
 
                         foreach (string ln in infileDataLines)
                         {
@@ -176,7 +176,7 @@ namespace APP_JOB_EXEL
                             }
                             else if (ln.IndexOf("wolne") >= 0)
                             {
-                                excludeln = true;
+                                includeln = true;
                             }
                             else if(ln.IndexOf("nr\t") >= 0) // nagłówek tabeli
                             {
@@ -202,7 +202,7 @@ namespace APP_JOB_EXEL
                             }
                             else if (ln.IndexOf("RAZEM") >= 0) // sumuj
                             {
-                                excludeln = false;
+                                includeln = false;
 
                                 int e = 0;
                                 e += ln.IndexOf("RAZEM");
@@ -235,7 +235,7 @@ namespace APP_JOB_EXEL
 
                                 summary2 = summarys[0] + " " + summarys[1] + " " + summarys[2];
                             }
-                            else if (excludeln)
+                            else if (includeln)
                             {
                                 tble += replaceTabs(ln) + Environment.NewLine;
                             }
