@@ -408,48 +408,41 @@ namespace APP_JOB_EXEL
         {
             List<string> rv = new List<string>();
 
+            // Failing to read the file is passed on to Main, which prints it instead of
+            // "Converted".
+            string[] alines = System.IO.File.ReadAllLines(fileName);
+
             try
             {
-                // Failing to read the file is passed on to Main, which prints it instead of
-                // "Converted".
-                string[] alines = System.IO.File.ReadAllLines(fileName);
+                string everyThirdHeadline = "";
 
-                try
+                foreach (string aline in alines)
                 {
-                    string everyThirdHeadline = "";
+                    string isEmpty = aline;
+                    isEmpty = isEmpty.Replace(" ", "").Replace("\t", "");
 
-                    foreach (string aline in alines)
+                    // Lines that are only spaces and tabs are dropped; each "ELRELIO" line
+                    // starts a new page and closes the one built so far.
+                    if (isEmpty.Length > 0)
                     {
-                        string isEmpty = aline;
-                        isEmpty = isEmpty.Replace(" ", "").Replace("\t", "");
-
-                        // Lines that are only spaces and tabs are dropped; each "ELRELIO" line
-                        // starts a new page and closes the one built so far.
-                        if (isEmpty.Length > 0)
+                        if(isEmpty.IndexOf("ELRELIO") >= 0)
                         {
-                            if(isEmpty.IndexOf("ELRELIO") >= 0)
-                            {
-                                if (everyThirdHeadline.Length > 0)
-                                    rv.Add(everyThirdHeadline);
+                            if (everyThirdHeadline.Length > 0)
+                                rv.Add(everyThirdHeadline);
 
-                                everyThirdHeadline = "";
-                            }
-
-                            everyThirdHeadline += aline + Environment.NewLine;
+                            everyThirdHeadline = "";
                         }
+
+                        everyThirdHeadline += aline + Environment.NewLine;
                     }
-                    // The last page is added even when empty, so an input with no text yields one
-                    // empty page, which Main skips.
-                    rv.Add(everyThirdHeadline);
                 }
-                catch(Exception e)
-                {
-                    Console.Write(e.ToString());
-                }
+                // The last page is added even when empty, so an input with no text yields one
+                // empty page, which Main skips.
+                rv.Add(everyThirdHeadline);
             }
-            catch(Exception)
+            catch(Exception e)
             {
-                throw;
+                Console.Write(e.ToString());
             }
 
             return rv;
