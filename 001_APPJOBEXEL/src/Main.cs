@@ -414,31 +414,30 @@ namespace APP_JOB_EXEL
 
             try
             {
-                string everyThirdHeadline = "";
+                string page = "";
 
                 foreach (string aline in alines)
                 {
-                    string isEmpty = aline;
-                    isEmpty = isEmpty.Replace(" ", "").Replace("\t", "");
+                    string withoutBlanks = aline.Replace(" ", "").Replace("\t", "");
 
                     // Lines that are only spaces and tabs are dropped; each "ELRELIO" line
                     // starts a new page and closes the one built so far.
-                    if (isEmpty.Length > 0)
+                    if (withoutBlanks.Length > 0)
                     {
-                        if(isEmpty.IndexOf("ELRELIO") >= 0)
+                        if(withoutBlanks.IndexOf("ELRELIO") >= 0)
                         {
-                            if (everyThirdHeadline.Length > 0)
-                                rv.Add(everyThirdHeadline);
+                            if (page.Length > 0)
+                                rv.Add(page);
 
-                            everyThirdHeadline = "";
+                            page = "";
                         }
 
-                        everyThirdHeadline += aline + Environment.NewLine;
+                        page += aline + Environment.NewLine;
                     }
                 }
                 // The last page is added even when empty, so an input with no text yields one
                 // empty page, which Main skips.
-                rv.Add(everyThirdHeadline);
+                rv.Add(page);
             }
             catch(Exception e)
             {
